@@ -91,6 +91,7 @@ namespace DotNetHost
 			this.button1.Size = new System.Drawing.Size(80, 24);
 			this.button1.TabIndex = 1;
 			this.button1.Text = "Ok";
+			this.button1.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.button1.Click += new System.EventHandler(this.button1_Click);
 			// 
 			// label1

@@ -1,0 +1,2 @@
+// Opaque handle type as windows.h declares it.
+public struct HINSTANCE__ { public int unused; }
