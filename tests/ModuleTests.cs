@@ -68,6 +68,7 @@ namespace Tests
 			string vbs = Run("vbs", "script:join.vbs:join(\"a\",\"b\")");
 			Assert.StartsWith("Error making external call.", vbs);
 			Assert.Contains("No VBScript engine", vbs);
+			Assert.StartsWith("Error making external call.", Run("native", "plugin:native.dll:join(\"a\")"));
 		}
 
 		private static string Run(string name, string input)

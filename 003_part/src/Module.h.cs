@@ -11,10 +11,14 @@ internal class Module
     [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe HINSTANCE__* LoadLibraryA(sbyte* p0);
+
+    [DllImport("kernel32", CharSet=CharSet.Ansi)]
+    public static extern unsafe void* GetProcAddress(HINSTANCE__* hModule, string lpProcName);
     
     /// <summary>
     /// Expects a null-terminated ANSI name; returns null when loading fails.
     /// </summary>
+    [UnmanagedCallersOnly(EntryPoint = "LoadLibraryDll")]
     public static unsafe HINSTANCE__* LoadLibraryDll (sbyte* library)
     {
         HINSTANCE__* dll;
@@ -22,5 +26,26 @@ internal class Module
         dll = LoadLibraryA(library);
 
         return dll;
+    }
+
+    /// <summary>
+    /// Starts the native plug-in through its dllstartup(hwnd, dlltype) and returns its id.
+    /// </summary>
+    [UnmanagedCallersOnly(EntryPoint = "StartPluginDll")]
+    public static unsafe int StartPluginDll(int library, int hwnd, int dlltype)
+    {
+        var dllstartup = (delegate* unmanaged[Stdcall]<int, int, int>)GetProcAddress((HINSTANCE__*)library, "dllstartup");
+        return dllstartup(hwnd, dlltype);
+    }
+
+    /// <summary>
+    /// Calls the function whose ASCII name is at function with (plugin_id, args, nArgs), args
+    /// being an array of ASCII argument pointers, and returns its ANSI string.
+    /// </summary>
+    [UnmanagedCallersOnly(EntryPoint = "CallRemote")]
+    public static unsafe sbyte* CallRemote(int library, int plugin_id, int function, int args, int nArgs)
+    {
+        var remote = (delegate* unmanaged[Stdcall]<int, int, int, sbyte*>)GetProcAddress((HINSTANCE__*)library, new string((sbyte*)function));
+        return remote(plugin_id, args, nArgs);
     }
 }
