@@ -43,6 +43,10 @@ namespace Tests
 
 	public class ModuleTests
 	{
+		/// <summary>
+		/// The meter is drawn before its configuration is saved, as a host draws a meter that the
+		/// user adds and then configures.
+		/// </summary>
 		[Fact]
 		public void MeterIsStartedDrawnAndShutDown()
 		{
@@ -50,6 +54,7 @@ namespace Tests
 			Assert.Equal(3, Meters.Call("dlltype"));
 			int id = (int)Meters.Call("dllstartup", new IntPtr(5), 3);
 			Assert.Equal(1, Meters.Call("load_settings", id, IntPtr.Zero, IntPtr.Zero));
+			Assert.NotEqual(Color.Red.ToArgb(), Meters.Paint(id, "clock").ToArgb());
 			Host.AddConfiguration(Meters.Clock("clock", "Now"));
 			Assert.Equal(Color.Red.ToArgb(), Meters.Paint(id, "clock").ToArgb());
 			Assert.StartsWith("Now ", Host.Execute(id, "clock"));

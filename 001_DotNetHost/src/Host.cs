@@ -116,7 +116,6 @@ namespace DotNetHost
 			string [] files = Directory.GetFiles(dir);
 			string name = null;
 			foreach (string file in files){
-				name = null;
 				Type [] types = new Type[0];
 				Assembly a = null;
 				try {
@@ -127,6 +126,7 @@ namespace DotNetHost
 					continue;
 				}
 				foreach (Type type in types){
+					name = null;
 					Type basetype = null;
 					try {
 						basetype = type.BaseType;
@@ -138,8 +138,6 @@ namespace DotNetHost
 					catch (Exception) {
 						continue;
 					}
-					// name is not reset per type, so once one type in a file matches, every later
-					// type in that file is handled as a plug-in too.
 					if (name != null){
 						PluginHandle plugin = new PluginHandle();
 						plugin.dll_file = file;
@@ -218,14 +216,15 @@ namespace DotNetHost
 		}
 
 		/// <summary>
-		/// Binds a running id to a configured plug-in on first call only. Later calls with another
-		/// plugin_id keep the first binding. Returns an error text, or null on success.
+		/// Binds a running id to a configured plug-in on the first call whose plugin_id is configured.
+		/// Later calls with another plugin_id keep the first binding. Returns an error text, or null
+		/// on success.
 		/// </summary>
 		public static string InitialiseActivePlugin(int id, string plugin_id){
 			Initilize();
 			if (((RunningPlugin)active_plugins[id]).plugin_id==null){
-				if ((RunningPlugin)active_plugins[id]!=null) ((RunningPlugin)active_plugins[id]).plugin_id = plugin_id;
 				if (!configurations.ContainsKey(plugin_id)) return "Plugin is not configured";
+				if ((RunningPlugin)active_plugins[id]!=null) ((RunningPlugin)active_plugins[id]).plugin_id = plugin_id;
 				((RunningPlugin)active_plugins[id]).LoadPlugin((Configuration)configurations[plugin_id]);
 			}
 			return null;
