@@ -60,6 +60,7 @@ namespace Tests
 			Assert.StartsWith("Now ", Host.Execute(id, "clock"));
 			Assert.Equal(1, Meters.Call("save_settings", id, IntPtr.Zero, IntPtr.Zero));
 			Assert.Equal(0, Meters.Call("dllshutdown", id));
+			Assert.Equal(0, Meters.Call("dllshutdown", Meters.Start()));
 		}
 
 		[Fact]
@@ -69,6 +70,7 @@ namespace Tests
 			File.WriteAllText("scripts/join.js", "function join(a, b) { return a + '+' + b; }");
 			File.WriteAllText("scripts/join.vbs", "Function join(a, b)\r\n join = a & b\r\nEnd Function");
 			Assert.StartsWith("x ", Run("net", "plugin:TestPlugins.dll:TestPlugins.GetTimePlugin:GetTime(\"x\")"));
+			Assert.StartsWith("x ", Run("nested", "plugin:TestPlugins.dll:TestPlugins.GetTimePlugin:GetTime(\"plugin:TestPlugins.dll:TestPlugins.GetTimePlugin:GetTime(\"x\")\")"));
 			Assert.StartsWith("a+b ", Run("js", "script:join.js:join(\"a\",\"b\")"));
 			string vbs = Run("vbs", "script:join.vbs:join(\"a\",\"b\")");
 			Assert.StartsWith("Error making external call.", vbs);

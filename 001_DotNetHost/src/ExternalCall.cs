@@ -23,6 +23,7 @@ namespace DotNetHost
 		private IntPtr samurize_hwnd;
 		private IntPtr library_poiner;
 		private int native_plugin_id;
+		private System.Collections.ArrayList handles = new System.Collections.ArrayList();
 
 		public bool IsNativePlugin = false;
 		public bool IsDotNetPlugin = false;
@@ -34,9 +35,9 @@ namespace DotNetHost
 			samurize_hwnd = Samurize_hwnd;
 			if (!input.ToLower().StartsWith("plugin") && !input.ToLower().StartsWith("script"))
 				return;
-			// Splitting on every colon means a path with a drive letter gives extra fields and
-			// falls to the unformatted branch.
-			string[] fields = input.Split(':');
+			// Splitting on every colon before the parenthesis means a path with a drive letter gives
+			// extra fields and falls to the unformatted branch. Colons inside the parentheses stay.
+			string[] fields = SplitFields(input);
 
 			if (fields[0].ToLower().StartsWith("script")) {
 				IsScript = true;
@@ -168,7 +169,10 @@ namespace DotNetHost
 					int	filename	= GetASCIIInterop(this.filename);
 					int methodname	= GetASCIIInterop(this.methodname);
 					int variablelist = GetASCIIInterop(variable_values);
-					return Win32.CallRemote(library_poiner.ToInt32(),native_plugin_id,methodname,variablelist,variable_values.Length);
+					string result = Win32.CallRemote(library_poiner.ToInt32(),native_plugin_id,methodname,variablelist,variable_values.Length);
+					foreach (GCHandle handle in handles) handle.Free();
+					handles.Clear();
+					return result;
 				}
 				if (IsDotNetPlugin) {
 					string result = plugin_type.InvokeMember( methodname, 
@@ -192,7 +196,7 @@ namespace DotNetHost
 		public static bool IsExternalCall(string input) {
 			if (!input.ToLower().StartsWith("plugin") && !input.ToLower().StartsWith("script"))
 				return false;
-			string[] fields = input.Split(':');
+			string[] fields = SplitFields(input);
 
 			if (fields.Length == 3)
 				return true;
@@ -204,13 +208,27 @@ namespace DotNetHost
 		}
 
 		/// <summary>
-		/// Pins an ASCII copy and returns its address as an int for native calls. The handle is not
-		/// kept, so the buffer stays pinned for the life of the process.
+		/// The colon-separated fields before the first parenthesis; the last field keeps the
+		/// parenthesis and all that follows it, colons included.
+		/// </summary>
+		private static string[] SplitFields(string input) {
+			int open = input.IndexOf("(");
+			if (open < 0) return input.Split(':');
+			string[] fields = input.Substring(0, open).Split(':');
+			fields[fields.Length - 1] += input.Substring(open);
+			return fields;
+		}
+
+		/// <summary>
+		/// Pins a null-terminated ASCII copy and returns its address as an int for native calls. The
+		/// handle is kept until the next native call returns, then freed.
 		/// </summary>
 		public int GetASCIIInterop (string s) {
 			System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-			byte[] byteArray = encoding.GetBytes(s);
-			int output = new IntPtr(GCHandle.Alloc(byteArray, GCHandleType.Pinned).AddrOfPinnedObject().ToInt32()).ToInt32();
+			byte[] byteArray = encoding.GetBytes(s + "\0");
+			GCHandle handle = GCHandle.Alloc(byteArray, GCHandleType.Pinned);
+			handles.Add(handle);
+			int output = new IntPtr(handle.AddrOfPinnedObject().ToInt32()).ToInt32();
 			return output;
 		}
 
@@ -221,7 +239,9 @@ namespace DotNetHost
 			int [] list = new int[s.Length];
 			for (int i=0;i<list.Length;i++)
 				list[i] = GetASCIIInterop(s[i]);
-			int output = new IntPtr(GCHandle.Alloc(list, GCHandleType.Pinned).AddrOfPinnedObject().ToInt32()).ToInt32();
+			GCHandle handle = GCHandle.Alloc(list, GCHandleType.Pinned);
+			handles.Add(handle);
+			int output = new IntPtr(handle.AddrOfPinnedObject().ToInt32()).ToInt32();
 			return output;
 		}
 	}

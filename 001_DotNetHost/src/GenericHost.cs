@@ -46,9 +46,8 @@ namespace DotNetHost
 			set{
 			tuples = new Hashtable();
 				foreach(string s in value){
-					// Only the first two parts are used, so a value containing '|' is cut short; a
-					// line with no '|' throws.
-					string[] arr = s.Split('|');
+					// Only the first '|' separates the name from the value; a line with no '|' throws.
+					string[] arr = s.Split(new char[]{'|'}, 2);
 					// A repeated name throws here, unlike Add, which overwrites.
 					tuples.Add(arr[0],arr[1]);
 				}

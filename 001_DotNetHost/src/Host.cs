@@ -191,6 +191,7 @@ namespace DotNetHost
 		/// written later by Close or AddConfiguration.
 		/// </summary>
 		public static int dllshutdown(int id){
+			if (((RunningPlugin)active_plugins[id]).plugin_instance == null) return 0;
 			PluginConfiguration config = ((RunningPlugin)active_plugins[id]).plugin_instance.SaveConfiguration();
 			if (config!=null) ((Configuration)configurations[((RunningPlugin)active_plugins[id]).plugin_id]).plugin_config = config;
 			((RunningPlugin)active_plugins[id]).plugin_instance.Shutdown();

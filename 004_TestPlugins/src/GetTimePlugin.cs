@@ -41,7 +41,8 @@ namespace TestPlugins
 		{
 			g.FillRectangle(Brushes.Red,0,0,width,height);
 			// Text starts at the top-left corner over the red fill.
-			g.DrawString(DateTime.Now.ToShortTimeString(),new Font("arial",10),Brushes.Green,0,0);
+			using (Font font = new Font("arial",10))
+				g.DrawString(DateTime.Now.ToShortTimeString(),font,Brushes.Green,0,0);
 			return 0;
 		}
 	
