@@ -169,10 +169,7 @@ namespace DotNetHost
 					int	filename	= GetASCIIInterop(this.filename);
 					int methodname	= GetASCIIInterop(this.methodname);
 					int variablelist = GetASCIIInterop(variable_values);
-					string result = Win32.CallRemote(library_poiner.ToInt32(),native_plugin_id,methodname,variablelist,variable_values.Length);
-					foreach (GCHandle handle in handles) handle.Free();
-					handles.Clear();
-					return result;
+					return Win32.CallRemote(library_poiner.ToInt32(),native_plugin_id,methodname,variablelist,variable_values.Length);
 				}
 				if (IsDotNetPlugin) {
 					string result = plugin_type.InvokeMember( methodname, 
@@ -185,6 +182,10 @@ namespace DotNetHost
 			}
 			catch (Exception e) {
 				return "Error making external call. "+e;
+			}
+			finally {
+				foreach (GCHandle handle in handles) handle.Free();
+				handles.Clear();
 			}
 			return "Failed to execute external call";
 		}
@@ -221,14 +222,12 @@ namespace DotNetHost
 
 		/// <summary>
 		/// Pins a null-terminated ASCII copy and returns its address as an int for native calls. The
-		/// handle is kept until the next native call returns, then freed.
+		/// handle is freed when Execute ends.
 		/// </summary>
 		public int GetASCIIInterop (string s) {
 			System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
 			byte[] byteArray = encoding.GetBytes(s + "\0");
-			GCHandle handle = GCHandle.Alloc(byteArray, GCHandleType.Pinned);
-			handles.Add(handle);
-			int output = new IntPtr(handle.AddrOfPinnedObject().ToInt32()).ToInt32();
+			int output = Pin(byteArray);
 			return output;
 		}
 
@@ -239,10 +238,17 @@ namespace DotNetHost
 			int [] list = new int[s.Length];
 			for (int i=0;i<list.Length;i++)
 				list[i] = GetASCIIInterop(s[i]);
-			GCHandle handle = GCHandle.Alloc(list, GCHandleType.Pinned);
-			handles.Add(handle);
-			int output = new IntPtr(handle.AddrOfPinnedObject().ToInt32()).ToInt32();
+			int output = Pin(list);
 			return output;
+		}
+
+		/// <summary>
+		/// Pins data until Execute ends and returns its address as an int.
+		/// </summary>
+		private int Pin(object data) {
+			GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
+			handles.Add(handle);
+			return new IntPtr(handle.AddrOfPinnedObject().ToInt32()).ToInt32();
 		}
 	}
 }
