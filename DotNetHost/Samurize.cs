@@ -58,40 +58,40 @@ namespace DotNetHost
 		/// 64-bit process.
 		/// </summary>
 		[DllImport("user32.dll", EntryPoint="SendMessage")]
-		public static extern int SendMessage(int samurize_hwnd,int _WM_USER, int _data, int _id);
+		public static extern int SendMessage(int samurize_hwnd,int msg, int wParam, int lParam);
 
 		public static void ReloadSamurize(IntPtr Samurize_hwnd){
-			SendMessage(Samurize_hwnd.ToInt32(),(int)Samurize.WM_SAM_RELOAD_CONFIG,0,0);
+			SendMessage(Samurize_hwnd.ToInt32(),Samurize.WM_SAM_RELOAD_CONFIG,0,0);
 		}
 
 		public static void PauseSamurize(IntPtr Samurize_hwnd){
 			// The third argument is the on or off flag for the command: 1 sets the state and 0
 			// clears it.
-			SendMessage(Samurize_hwnd.ToInt32(),(int)Samurize.WM_SAM_PAUSE,1,0);
+			SendMessage(Samurize_hwnd.ToInt32(),Samurize.WM_SAM_PAUSE,1,0);
 		}
 
 		public static void UnpauseSamurize(IntPtr Samurize_hwnd){
-			SendMessage(Samurize_hwnd.ToInt32(),(int)Samurize.WM_SAM_PAUSE,0,0);
+			SendMessage(Samurize_hwnd.ToInt32(),Samurize.WM_SAM_PAUSE,0,0);
 		}
 
 		public static void ShowSamurize(IntPtr Samurize_hwnd){
-			SendMessage(Samurize_hwnd.ToInt32(),(int)Samurize.WM_SAM_SHOW,1,0);
+			SendMessage(Samurize_hwnd.ToInt32(),Samurize.WM_SAM_SHOW,1,0);
 		}
 
 		public static void HideSamurize(IntPtr Samurize_hwnd){
-			SendMessage(Samurize_hwnd.ToInt32(),(int)Samurize.WM_SAM_SHOW,0,0);
+			SendMessage(Samurize_hwnd.ToInt32(),Samurize.WM_SAM_SHOW,0,0);
 		}
 
 		public static void ShowTrayIcon(IntPtr Samurize_hwnd){
-			SendMessage(Samurize_hwnd.ToInt32(),(int)Samurize.WM_SAM_SHOWTRAYICON,1,0);
+			SendMessage(Samurize_hwnd.ToInt32(),Samurize.WM_SAM_SHOWTRAYICON,1,0);
 		}
 
 		public static void HideTrayIcon(IntPtr Samurize_hwnd){
-			SendMessage(Samurize_hwnd.ToInt32(),(int)Samurize.WM_SAM_SHOWTRAYICON,0,0);
+			SendMessage(Samurize_hwnd.ToInt32(),Samurize.WM_SAM_SHOWTRAYICON,0,0);
 		}
 
 		public static void ExitSamurize(IntPtr Samurize_hwnd){
-			SendMessage(Samurize_hwnd.ToInt32(),(int)Samurize.WM_SAM_EXIT,0,0);
+			SendMessage(Samurize_hwnd.ToInt32(),Samurize.WM_SAM_EXIT,0,0);
 		}
 
 		/// <summary>
@@ -99,14 +99,12 @@ namespace DotNetHost
 		/// needs compiling with unsafe code.
 		/// </summary>
 		unsafe public static string GetConfigName (IntPtr Samurize_hwnd){
-			int ptr = SendMessage(Samurize_hwnd.ToInt32(),(int) Samurize.WM_SAM_GET_CONFIGNAME,0,0);
-			string r = new string ((char *)ptr);
-			return r;
+			int ptr = SendMessage(Samurize_hwnd.ToInt32(),Samurize.WM_SAM_GET_CONFIGNAME,0,0);
+			return new string ((char *)ptr);
 		}
 		unsafe public static string GetConfigPath (IntPtr Samurize_hwnd){
-			int ptr = SendMessage(Samurize_hwnd.ToInt32(),(int) Samurize.WM_SAM_GET_CONFIGPATH,0,0);
-			string r = new string ((char *)ptr);
-			return r;
+			int ptr = SendMessage(Samurize_hwnd.ToInt32(),Samurize.WM_SAM_GET_CONFIGPATH,0,0);
+			return new string ((char *)ptr);
 		}
 	}
 }
