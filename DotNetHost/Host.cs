@@ -33,7 +33,6 @@ namespace DotNetHost
 
 			try {
 				Assembly a = Assembly.LoadFrom( c.plugin.dll_file );
-				Type pluginType = a.GetType( c.plugin.typename );
 				Plugin	plugin_instance = (Plugin) a.CreateInstance( c.plugin.typename);	
 				plugin_instance.Configure(plugin_config);
 				return 0;
@@ -144,10 +143,10 @@ namespace DotNetHost
 						plugin.typename = name;
 						object [] attributes = type.GetCustomAttributes(typeof(PluginInfo), false);
 						foreach (System.Attribute info in attributes){
-							PluginInfo test = info as PluginInfo;
-							if (test!=null){
-								Console.WriteLine("Found PluginInfo: "+test);
-								plugin.info = test;
+							PluginInfo plugin_info = info as PluginInfo;
+							if (plugin_info!=null){
+								Console.WriteLine("Found PluginInfo: "+plugin_info);
+								plugin.info = plugin_info;
 							}
 							else Console.WriteLine("Found another type: "+name);
 						}
@@ -209,7 +208,7 @@ namespace DotNetHost
 		public static int configure(){
 			Initilize();
 			try {
-				ConfigWindow cw = new ConfigWindow();} 
+				new ConfigWindow();} 
 			catch (Exception e){
 				Console.WriteLine(e.ToString());
 			}
@@ -225,7 +224,7 @@ namespace DotNetHost
 			Initilize();
 			if (((RunningPlugin)active_plugins[id]).plugin_id==null){
 				if (!configurations.ContainsKey(plugin_id)) return "Plugin is not configured";
-				if ((RunningPlugin)active_plugins[id]!=null) ((RunningPlugin)active_plugins[id]).plugin_id = plugin_id;
+				if (active_plugins[id]!=null) ((RunningPlugin)active_plugins[id]).plugin_id = plugin_id;
 				((RunningPlugin)active_plugins[id]).LoadPlugin((Configuration)configurations[plugin_id]);
 			}
 			return null;
@@ -285,8 +284,7 @@ namespace DotNetHost
 			ConfigurationWrapper wrapper = new ConfigurationWrapper();
 			wrapper.configs = configs;
 
-			XmlSerializer serializer;
-			serializer = new XmlSerializer(typeof(ConfigurationWrapper));
+			XmlSerializer serializer = new XmlSerializer(typeof(ConfigurationWrapper));
 			StreamWriter writer = new StreamWriter(config_file);
 			serializer.Serialize(writer,wrapper);
 			writer.Close();
@@ -294,9 +292,9 @@ namespace DotNetHost
 
 		public static void LoadConfigurations(){
 			if (File.Exists(config_file)){
-				XmlSerializer serializer2 = new XmlSerializer(typeof(ConfigurationWrapper));
+				XmlSerializer serializer = new XmlSerializer(typeof(ConfigurationWrapper));
 				FileStream fs = new FileStream(config_file, FileMode.Open);
-				ConfigurationWrapper wrapper = (ConfigurationWrapper) serializer2.Deserialize(fs);
+				ConfigurationWrapper wrapper = (ConfigurationWrapper) serializer.Deserialize(fs);
 				fs.Close();
 				configurations = new Hashtable();
 				// A duplicate plugin_id in the file makes Hashtable.Add throw, and loading stops.
