@@ -74,8 +74,7 @@ namespace DotNetHost
 					string[] splitvars = variableblock.Split(',');
 					variables = new string[splitvars.Length];
 					for (int i = 0; i < splitvars.Length; i++) {
-						string variable = splitvars[i].Substring(splitvars[i].IndexOf("\"") + 1, splitvars[
-							i].LastIndexOf("\"") - (splitvars[i].IndexOf("\"") + 1));
+						string variable = splitvars[i].Substring(splitvars[i].IndexOf("\"") + 1, splitvars[i].LastIndexOf("\"") - (splitvars[i].IndexOf("\"") + 1));
 						variables[i] = variable;
 					}
 				}
@@ -91,8 +90,7 @@ namespace DotNetHost
 					string[] splitvars = variableblock.Split(',');
 					variables = new string[splitvars.Length];
 					for (int i = 0; i < splitvars.Length; i++) {
-						string variable = splitvars[i].Substring(splitvars[i].IndexOf("\"") + 1, splitvars[
-							i].LastIndexOf("\"") - (splitvars[i].IndexOf("\"") + 1));
+						string variable = splitvars[i].Substring(splitvars[i].IndexOf("\"") + 1, splitvars[i].LastIndexOf("\"") - (splitvars[i].IndexOf("\"") + 1));
 						variables[i] = variable;
 					}
 				}
@@ -227,8 +225,7 @@ namespace DotNetHost
 		public int GetASCIIInterop (string s) {
 			System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
 			byte[] byteArray = encoding.GetBytes(s + "\0");
-			int output = Pin(byteArray);
-			return output;
+			return Pin(byteArray);
 		}
 
 		/// <summary>
@@ -238,8 +235,7 @@ namespace DotNetHost
 			int [] list = new int[s.Length];
 			for (int i=0;i<list.Length;i++)
 				list[i] = GetASCIIInterop(s[i]);
-			int output = Pin(list);
-			return output;
+			return Pin(list);
 		}
 
 		/// <summary>
@@ -248,7 +244,7 @@ namespace DotNetHost
 		private int Pin(object data) {
 			GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
 			handles.Add(handle);
-			return new IntPtr(handle.AddrOfPinnedObject().ToInt32()).ToInt32();
+			return handle.AddrOfPinnedObject().ToInt32();
 		}
 	}
 }

@@ -69,8 +69,7 @@ namespace DotNetHost
 				args[3] = height;
 
 				try {
-					int ret = (int) plugin_type.InvokeMember ("Repaint",BindingFlags.InvokeMethod,null,plugin_instance,args);
-					return ret;
+					return (int) plugin_type.InvokeMember ("Repaint",BindingFlags.InvokeMethod,null,plugin_instance,args);
 				}
 				catch (Exception ){
 					return 0;

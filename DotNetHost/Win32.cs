@@ -95,7 +95,7 @@ namespace DotNetHost
             // A null value is the only path that deletes an entry. An empty string is written as
             // an empty value instead.
             if (sValue == null) RemoveEntry(section, entry, file);
-            else WritePrivateProfileString(section, entry, sValue.ToString(), file);
+            else WritePrivateProfileString(section, entry, sValue, file);
         }
 
         /// <summary>
