@@ -20,7 +20,7 @@ internal unsafe class Module
     [UnmanagedCallersOnly(EntryPoint = "dllstartup")]
     public static unsafe int dllstartup(HWND__* hwnd, int dlltype)
     {
-        return Host.dllstartup(new IntPtr((void*)hwnd), dlltype);
+        return Host.dllstartup(new IntPtr(hwnd), dlltype);
     }
 
     [UnmanagedCallersOnly(EntryPoint = "dllshutdown")]
@@ -63,7 +63,7 @@ internal unsafe class Module
     public static unsafe int repaint(HDC__* hdc, int id, sbyte* cValue, int width, int height)
     {
         // Copies the null-terminated text into a managed string before calling the host.
-        return Host.Repaint(new IntPtr((void*)hdc), id, new string(cValue), width, height);
+        return Host.Repaint(new IntPtr(hdc), id, new string(cValue), width, height);
     }
     [UnmanagedCallersOnly(EntryPoint = "draw")]
     public static unsafe sbyte* Draw(int id, sbyte* plugin_id)

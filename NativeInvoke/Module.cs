@@ -21,11 +21,7 @@ internal class Module
     [UnmanagedCallersOnly(EntryPoint = "LoadLibraryDll")]
     public static unsafe HINSTANCE__* LoadLibraryDll (sbyte* library)
     {
-        HINSTANCE__* dll;
-
-        dll = LoadLibraryA(library);
-
-        return dll;
+        return LoadLibraryA(library);
     }
 
     /// <summary>
