@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using System.Security;
-using System.Runtime.CompilerServices;
 
 internal class Module
 {
@@ -8,9 +7,8 @@ internal class Module
     /// SetLastError lets callers read the failure code through Marshal.GetLastWin32Error.
     /// </summary>
     [DllImport("kernel32", CharSet=CharSet.Ansi, SetLastError=true)]
-    [MethodImpl(MethodImplOptions.Unmanaged|MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe HINSTANCE__* LoadLibraryA(sbyte* p0);
+    public static extern unsafe HINSTANCE__* LoadLibraryA(sbyte* lpLibFileName);
 
     [DllImport("kernel32", CharSet=CharSet.Ansi)]
     public static extern unsafe void* GetProcAddress(HINSTANCE__* hModule, string lpProcName);
